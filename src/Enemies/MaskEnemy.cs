@@ -3,6 +3,8 @@ using Alvitec.Core;
 
 namespace Alvitec.Enemies
 {
+    using Camera = UnityEngine.Camera;
+
     /// <summary>
     /// Mask enemy that swoops across the screen to attack the player.
     /// </summary>

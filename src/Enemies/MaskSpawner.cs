@@ -4,6 +4,8 @@ using Alvitec.Core;
 
 namespace Alvitec.Enemies
 {
+    using Camera = UnityEngine.Camera;
+
     /// <summary>
     /// Spawner for mask enemies with difficulty scaling and object pooling.
     /// </summary>
