@@ -21,6 +21,7 @@ namespace Alvitec.Enemies
 
         // Object pool
         private Dictionary<MaskEnemy, Queue<MaskEnemy>> maskPools;
+        private Dictionary<MaskEnemy, MaskEnemy> instancePrefabs;
         private List<MaskEnemy> activeMasks;
         
         // State
@@ -43,6 +44,7 @@ namespace Alvitec.Enemies
             }
 
             maskPools = new Dictionary<MaskEnemy, Queue<MaskEnemy>>();
+            instancePrefabs = new Dictionary<MaskEnemy, MaskEnemy>();
             activeMasks = new List<MaskEnemy>();
         }
 
@@ -94,6 +96,7 @@ namespace Alvitec.Enemies
                     // called again on every spawn, so later changes to the references still take
                     // effect.
                     MaskEnemy mask = Instantiate(prefab, transform);
+                    instancePrefabs[mask] = prefab;
                     mask.gameObject.SetActive(false);
                     mask.Initialize(playerTransform, mainCamera, settings);
                     pool.Enqueue(mask);
@@ -113,10 +116,9 @@ namespace Alvitec.Enemies
             // Deactivate all masks
             foreach (var mask in activeMasks)
             {
-                if (mask != null && mask.gameObject.activeSelf)
+                if (mask != null)
                 {
-                    mask.OnDespawn();
-                    mask.gameObject.SetActive(false);
+                    ReturnToPool(mask, instancePrefabs[mask]);
                 }
             }
 
@@ -271,6 +273,7 @@ namespace Alvitec.Enemies
 
             // Pool exhausted, create new instance
             MaskEnemy newMask = Instantiate(prefab, transform);
+            instancePrefabs[newMask] = prefab;
             newMask.Initialize(playerTransform, mainCamera, settings);
             return newMask;
         }
@@ -303,6 +306,7 @@ namespace Alvitec.Enemies
                 // destroyed masks are dropped here too.
                 if (mask == null || !mask.gameObject.activeSelf)
                 {
+                    if (mask != null) ReturnToPool(mask, instancePrefabs[mask]);
                     activeMasks.RemoveAt(i);
                 }
             }
@@ -391,8 +395,7 @@ namespace Alvitec.Enemies
             {
                 if (mask != null)
                 {
-                    mask.OnDespawn();
-                    mask.gameObject.SetActive(false);
+                    ReturnToPool(mask, instancePrefabs[mask]);
                 }
             }
 
