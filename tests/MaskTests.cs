@@ -11,7 +11,7 @@ namespace Alvitec.Tests
     public class MaskTests
     {
         [Fact]
-        public void Masks_wait_for_the_height_and_the_delay_then_spawn_at_the_ramps_interval()
+        public void Masks_wait_for_the_height_and_the_delay_spawn_at_the_ramps_interval_and_stop_on_death()
         {
             GameScene scene = Play.NewScene();
             // Far to the side, so no swoop reaches the player; climbing as fast as the view scrolls.
@@ -32,6 +32,10 @@ namespace Alvitec.Tests
                 scene.Player.transform.position = new Vector3(100f, 600f, 0f);
                 float atTop = NextSpawn(scene);
                 Assert.InRange(NextSpawn(scene) - atTop, 1.5f, 2.5f);
+
+                // After a death no mask spawns, though one was due every 2.5 seconds at most.
+                GameEvents.OnPlayerDied?.Invoke();
+                Play.Seconds(5f);
             });
             Assert.Equal(5, log.Split('\n').Count(line => line.StartsWith("Sound MaskSpawn")));
         }
