@@ -293,7 +293,7 @@ namespace Alvitec.Enemies
         }
 
         /// <summary>
-        /// Removes inactive masks from the active list.
+        /// Removes inactive masks from the active list and returns them to their pools.
         /// </summary>
         private void CleanupInactiveMasks()
         {
