@@ -28,6 +28,7 @@ namespace Alvitec.Enemies
         private float spawnTimer;
         private float gameStartTime;
         private bool spawningEnabled;
+        private bool playerDied;
         private float highestPlayerHeight;
         private int totalSpawned;
         /// <summary>
@@ -128,6 +129,7 @@ namespace Alvitec.Enemies
             spawnTimer = settings != null ? settings.initialSpawnDelay : 5f;
             gameStartTime = Time.time;
             spawningEnabled = false;
+            playerDied = false;
             // Starting at 0 means a player who begins below zero still needs to rise above zero
             // before the height can count toward spawnStartHeight.
             highestPlayerHeight = 0f;
@@ -172,7 +174,7 @@ namespace Alvitec.Enemies
         /// </summary>
         private void CheckSpawnConditions()
         {
-            if (spawningEnabled)
+            if (spawningEnabled || playerDied)
             {
                 return;
             }
@@ -336,6 +338,7 @@ namespace Alvitec.Enemies
             // Masks already in flight keep moving after death; only new spawns stop until a
             // restart or start event calls ResetSpawner.
             spawningEnabled = false;
+            playerDied = true;
         }
 
         /// <summary>
