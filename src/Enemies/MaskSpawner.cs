@@ -372,8 +372,12 @@ namespace Alvitec.Enemies
                 return;
             }
 
-            // A null entry at this index reaches GetFromPool as a null key.
             MaskEnemy prefab = settings.maskPrefabs[prefabIndex];
+            if (prefab == null)
+            {
+                return;
+            }
+
             MaskEnemy mask = GetFromPool(prefab);
 
             if (mask != null)
